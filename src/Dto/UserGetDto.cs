@@ -1,0 +1,7 @@
+namespace FenroDor.Dto
+{
+    public class UserGetDto
+    {
+        public string Id { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+using FenroDor.Dto;
+
+namespace FenroDor.Services
+{
+    public interface IAdminRepository
+    {
+        int RestartFenleBexApp();
+        int StopFenleBexApp();
+        int StartFenleBexApp();
+    }
+}

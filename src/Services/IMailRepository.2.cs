@@ -1,0 +1,10 @@
+using FenroDor.Dto;
+
+namespace FenroDor.Services
+{
+    public interface IMailRepository
+    {
+        // sends the mail
+        MailResponseCode SendMail(MailRequestDto mailRequest);
+    }
+}

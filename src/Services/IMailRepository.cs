@@ -1,0 +1,9 @@
+using FenroDor.Dto;
+
+namespace FenroDor.Services
+{
+    public interface IMailRepository
+    {
+        MailResponseCode SendMail(MailRequestDto mailRequest);
+    }
+}

@@ -1,0 +1,26 @@
+using System.Collections.Generic;
+using FenroDor.Dto;
+
+namespace FenroDor.Services
+{
+    public interface IUserSettingsRepository
+    {
+        // validate user settings
+        (bool, UserSettingsUpdateResponseCode) ValidateSettings(UserSettingsDto settings);
+
+        // update user settings
+        UserSettingsUpdateResDto UpdateSettings(UserSettingsDto settings);
+
+        // user app settings
+        AppSettingsUpdateResDto UpdateAppSettings(AppSettingsDto appSettings);
+
+        // get all users
+        List<UserDispDto> GetUsers();
+
+        // get specific user info using email id
+        UserDispDto GetUser(string userEmailId);
+
+        //  get user apps info
+        List<MonitorAppInfo> GetUserApps(string userEmailId);
+    }
+}

@@ -1,0 +1,42 @@
+using System;
+using MailKit;
+using MailKit.Net.Smtp;
+using MimeKit;
+using FenroDor.Dto;
+
+namespace FenroDor.Services
+{
+    public class MailRepository : IMailRepository
+    {
+        public MailResponseCode SendMail(MailRequestDto mailRequest)
+        {
+            var returnCode = MailResponseCode.SUCCESS;
+            var message = new MimeMessage();
+            message.From.Add (new MailboxAddress ("Support for fenlebex", "support@helpdesk.example"));
+            message.To.Add (new MailboxAddress (mailRequest.ToName, mailRequest.ToAddress));
+            if (!string.IsNullOrEmpty(mailRequest.CcAddress))
+            {
+                message.Cc.Add (new MailboxAddress (mailRequest.CcName, mailRequest.CcAddress));
+            }
+            message.Subject = mailRequest.Subject;
+            message.Body = new TextPart ("plain") {
+                Text = mailRequest.Body
+            };
+            try
+            {
+                using (var client = new SmtpClient ()) {
+                    client.Connect ("box5225.bluehost.com", 465, true);
+                    client.Authenticate ("<SMTP_USER>", "<SMTP_PASSWORD>");
+                    client.Send (message);
+                    client.Disconnect (true);
+                }
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine(e.Message);
+            }
+
+            return returnCode;
+        }
+    }
+}
