@@ -22,7 +22,7 @@ namespace FenroDor
                     .AllowAnyOrigin();
                 });
             });
-            services.AddMvc();
+            services.AddMvc(options => options.EnableEndpointRouting = false);
             services.AddScoped<IUserSettingsRepository, UserSettingsRepository>();
             services.AddScoped<ILicenseRepository, LicenseRepository>();
             services.AddScoped<IAdminRepository, AdminRepository>();

@@ -1,8 +1,8 @@
 namespace FenroDor.Dto
 {
-    public enum AppSettingsUpdateResponseCode
+    public enum AppSettingsUpdateResponseCode : int
     {
-        SUCCESS,
-        ERROR_SAVE_SETTINGS_FAILED
+        ERROR_SAVE_SETTINGS_FAILED = -1,
+        SUCCESS = 0
     }
 }

@@ -1,7 +1,10 @@
 namespace FenroDor.Dto
 {
-    public enum UserSettingsUpdateResponseCode
+    public enum UserSettingsUpdateResponseCode : int
     {
-        SUCCESS, ERROR_USER_INFO_NOT_FOUND, ERROR_ARGUMENT_USER_INVALID, ERROR_PATH_NOT_FOUND
+        ERROR_USER_INFO_NOT_FOUND = -3,
+        ERROR_ARGUMENT_USER_INVALID = -2,
+        ERROR_PATH_NOT_FOUND = -1,
+        SUCCESS = 0
     }
 }

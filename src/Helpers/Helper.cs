@@ -32,7 +32,7 @@ namespace FenroDor.Helpers
         public static string GetFenleBexAppPath()
         {
             var admConsolePath = AppDomain.CurrentDomain.BaseDirectory;
-            var appFolderPath = Path.GetFullPath(admConsolePath + "..\\..\\");
+            var appFolderPath = Path.GetFullPath(admConsolePath + ".." + Path.DirectorySeparatorChar + ".." + Path.DirectorySeparatorChar);
             return appFolderPath + FenleBexAppLeafFolderName + Path.DirectorySeparatorChar + FenleBexAppName;
         }
 

@@ -4,8 +4,13 @@ namespace FenroDor.Services
 {
     public interface IAdminRepository
     {
-        int RestartFenleBexApp();
-        int StopFenleBexApp();
+        //  start fenlebex service app
         int StartFenleBexApp();
+
+        //  stop fenlebex service app
+        int StopFenleBexApp();
+
+        //  restart fenlebex service app
+        int RestartFenleBexApp();
     }
 }

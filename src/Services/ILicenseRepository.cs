@@ -4,7 +4,10 @@ namespace FenroDor.Services
 {
     public interface ILicenseRepository
     {
+        //  get registration id for license related ops
         string GetRegistrationID();
+
+        //  license activation/update
         int ActivateLicense(LicenseInfoDto licenseInfo);
     }
 }

@@ -4,6 +4,7 @@ namespace FenroDor.Services
 {
     public interface IMailRepository
     {
+        // sends the mail
         MailResponseCode SendMail(MailRequestDto mailRequest);
     }
 }

@@ -238,7 +238,7 @@ namespace FenroDor.Services
             {
                 using (var db = new Model.FenleBexDbContext())
                 {
-                    db.Database.ExecuteSqlCommand($"Delete from RestrictedApp where UserId = {appSettings.UserId.ToLower()}");
+                    db.Database.ExecuteSqlInterpolated($"Delete from RestrictedApp where UserId = {appSettings.UserId.ToLower()}");
                     db.SaveChanges();
                 }
 
