@@ -120,12 +120,12 @@ namespace FenroDor.Services
                     }
 
                     var isUserAlreadyRegistered =
-                        db.Users.Any(user =>
+                        db.Users.AsEnumerable().Any(user =>
                             string.Compare(user.UserEMailID.ToLower(), userInfo.EMail.ToLower(),
                                 StringComparison.Ordinal) == 0);
                     if (isUserAlreadyRegistered)
                     {
-                        var curUser = db.Users.First(
+                        var curUser = db.Users.AsEnumerable().First(
                             user => string.Compare(user.UserEMailID.ToLower(), userInfo.EMail.ToLower(),
                                 StringComparison.Ordinal) == 0);
                         curUser.FaceImage = faceData;
@@ -244,7 +244,7 @@ namespace FenroDor.Services
 
                 using (var db = new Model.FenleBexDbContext())
                 {
-                    var curUser = db.Users.Include(u => u.RestrictedApps)
+                    var curUser = db.Users.Include(u => u.RestrictedApps).AsEnumerable()
                         .First(user => string.Compare(user.UserEMailID.ToLower(), appSettings.UserId.ToLower(),
                             StringComparison.Ordinal) == 0);
 
@@ -320,7 +320,7 @@ namespace FenroDor.Services
             {
                 using (var db = new Model.FenleBexDbContext())
                 {
-                    var dbUser = db.Users.First(
+                    var dbUser = db.Users.AsEnumerable().First(
                         curUser => string.Compare(curUser.UserEMailID.ToLower(), userEmailId.ToLower(),
                             StringComparison.Ordinal) == 0);
                     if (dbUser != null)
@@ -347,7 +347,7 @@ namespace FenroDor.Services
             {
                 using (var db = new Model.FenleBexDbContext())
                 {
-                    var dbUser = db.Users.Include(u => u.RestrictedApps)
+                    var dbUser = db.Users.Include(u => u.RestrictedApps).AsEnumerable()
                         .First(curUser => string.Compare(curUser.UserEMailID.ToLower(), userEmailId.ToLower(),
                             StringComparison.Ordinal) == 0);
 

@@ -1,6 +1,8 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Threading;
+using System.Threading.Tasks;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Xunit;
 
@@ -28,10 +30,21 @@ namespace FenroDor.Tests
             }
         }
 
-        protected override void Dispose(bool disposing)
+        //  the stand-in app is started on a background thread: wait a while for it
+        public static bool WaitForApp()
+        {
+            for (var i = 0; i < 100 && Process.GetProcessesByName("Fenlebex").Length == 0; i++)
+            {
+                Thread.Sleep(100);
+            }
+
+            return Process.GetProcessesByName("Fenlebex").Length > 0;
+        }
+
+        public override async ValueTask DisposeAsync()
         {
             StopApps();
-            base.Dispose(disposing);
+            await base.DisposeAsync();
         }
     }
 
