@@ -1,6 +1,7 @@
 using System;
 using MailKit;
 using MailKit.Net.Smtp;
+using Microsoft.Extensions.Configuration;
 using MimeKit;
 using FenroDor.Dto;
 
@@ -8,6 +9,14 @@ namespace FenroDor.Services
 {
     public class MailRepository : IMailRepository
     {
+        //  application settings, which name the SMTP host
+        private readonly IConfiguration mConfiguration;
+
+        public MailRepository(IConfiguration configuration)
+        {
+            mConfiguration = configuration;
+        }
+
         public MailResponseCode SendMail(MailRequestDto mailRequest)
         {
             var returnCode = MailResponseCode.SUCCESS;
@@ -25,7 +34,7 @@ namespace FenroDor.Services
             try
             {
                 using (var client = new SmtpClient ()) {
-                    client.Connect ("box5225.bluehost.com", 465, true);
+                    client.Connect (mConfiguration["SmtpHost"], 465, true);
                     client.Authenticate ("<SMTP_USER>", "<SMTP_PASSWORD>");
                     client.Send (message);
                     client.Disconnect (true);
@@ -34,6 +43,7 @@ namespace FenroDor.Services
             catch (Exception e)
             {
                 Console.WriteLine(e.Message);
+                returnCode = MailResponseCode.ERROR_MAIL_SEND_FAIL;
             }
 
             return returnCode;
