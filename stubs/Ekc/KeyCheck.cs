@@ -7,7 +7,6 @@ namespace Ekc
     {
         public enum TErrType
         {
-            errNone,
             errSystemChange
         }
 
@@ -15,7 +14,7 @@ namespace Ekc
         {
         }
 
-        public TErrType ErrType { get; private set; } = TErrType.errNone;
+        public TErrType ErrType { get; private set; }
 
         public string RegistrationID { get; private set; } = "";
 

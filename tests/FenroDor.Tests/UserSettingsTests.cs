@@ -17,12 +17,10 @@ namespace FenroDor.Tests
     public class UserSettingsTests
     {
         private const string API = "fenlebex/api/usersettings/";
-        private readonly BackEndFactory mFactory;
         private readonly HttpClient mClient;
 
         public UserSettingsTests(BackEndFactory factory)
         {
-            mFactory = factory;
             mClient = factory.CreateClient();
         }
 
