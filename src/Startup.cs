@@ -16,10 +16,9 @@ namespace FenroDor
             {
                 options.AddPolicy(MyAllowSpecificOrigins, builder =>
                 {
-                    builder.WithOrigins("http://localhost:3000/")
+                    builder.WithOrigins("http://localhost:3000")
                     .AllowAnyHeader()
-                    .AllowAnyMethod()
-                    .AllowAnyOrigin();
+                    .AllowAnyMethod();
                 });
             });
             services.AddMvc(options => options.EnableEndpointRouting = false);

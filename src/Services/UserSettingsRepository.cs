@@ -238,7 +238,7 @@ namespace FenroDor.Services
             {
                 using (var db = new Model.FenleBexDbContext())
                 {
-                    db.Database.ExecuteSqlInterpolated($"Delete from RestrictedApp where UserId = {appSettings.UserId.ToLower()}");
+                    db.Database.ExecuteSqlInterpolated($"Delete from RestrictedApp where lower(UserId) = {appSettings.UserId.ToLower()}");
                     db.SaveChanges();
                 }
 
@@ -308,6 +308,7 @@ namespace FenroDor.Services
             catch (Exception e)
             {
                 Console.WriteLine(e);
+                throw;
             }
 
             return users;

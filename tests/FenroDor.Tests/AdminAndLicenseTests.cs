@@ -44,6 +44,24 @@ namespace FenroDor.Tests
         }
 
         [Fact]
+        public async Task OnlyTheConsoleMayCallCrossOrigin()
+        {
+            HttpRequestMessage preflight(string origin)
+            {
+                var request = new HttpRequestMessage(HttpMethod.Options, "fenlebex/api/admin/stopapp");
+                request.Headers.Add("Origin", origin);
+                request.Headers.Add("Access-Control-Request-Method", "POST");
+                return request;
+            }
+
+            var console = await mClient.SendAsync(preflight("http://localhost:3000"));
+            var foreign = await mClient.SendAsync(preflight("http://foreign.example"));
+
+            Assert.Equal("http://localhost:3000", Assert.Single(console.Headers.GetValues("Access-Control-Allow-Origin")));
+            Assert.False(foreign.Headers.Contains("Access-Control-Allow-Origin"));
+        }
+
+        [Fact]
         public async Task EmptyLicenseInfoIsABadRequest()
         {
             var noId = await mClient.PostAsJsonAsync("fenlebex/api/license/activatelicense",

@@ -120,7 +120,7 @@ namespace FenroDor.Tests
         [Fact]
         public async Task AppSettingsReplaceTheUsersApps()
         {
-            await postUser("apps.user@example.com", 1, "data:image/png;base64,AAAA");
+            await postUser("Apps.User@Example.com", 1, "data:image/png;base64,AAAA");
             BackEndFactory.StopApps();
 
             await postApps("apps.user@example.com", "first.exe", "second.exe");
