@@ -1,8 +1,6 @@
 using System;
 using FenroDor.Helpers;
 using FenroDor.Model;
-using Console = System.Console;
-using Process = System.Diagnostics.Process;
 
 namespace FenroDor.Services
 {

@@ -10,8 +10,6 @@ using MimeKit;
 using Newtonsoft.Json;
 using FenroDor.Dto;
 using FenroDor.Helpers;
-using Path = System.IO.Path;
-using Process = System.Diagnostics.Process;
 
 namespace FenroDor.Services
 {
