@@ -8,8 +8,7 @@ namespace FenroDor.Services
     {
         public int RestartFenleBexApp()
         {
-            var returnStatus = 0;
-            returnStatus = Helper.StopProcess("Fenlebex");
+            var returnStatus = Helper.StopProcess("Fenlebex");
             if (returnStatus == 0)
             {
                 var appPath = Helper.GetFenleBexAppPath();

@@ -28,8 +28,7 @@ namespace FenroDor.Services
         private string getTypeMarkerForBase64(string filePath)
         {
             string typeMarker = null;
-            var fileExt = Path.GetExtension(filePath);
-            var ext = fileExt.ToLower();
+            var ext = Path.GetExtension(filePath).ToLower();
             if (ext == ".jpeg" || ext == ".jpg")
             {
                 typeMarker = "data:image/jpeg;base64,";
@@ -150,7 +149,7 @@ namespace FenroDor.Services
 
             var fenleBexUserSettingsJsonStr = JsonConvert.SerializeObject(appUserConfig);
             var filePath = Helper.SETTINGS_FOLDER_PATH + Path.DirectorySeparatorChar + "settings_" +
-                           System.DateTime.Now.ToString("yyyy_MM_dd_HH_mm_ss_fff") + ".json";
+                           DateTime.Now.ToString("yyyy_MM_dd_HH_mm_ss_fff") + ".json";
             using (var outputFile = new StreamWriter(filePath))
             {
                 outputFile.Write(fenleBexUserSettingsJsonStr);
@@ -227,9 +226,9 @@ namespace FenroDor.Services
             return (bSettingsValid, returnCode);
         }
 
-        public FenroDor.Dto.AppSettingsUpdateResDto UpdateAppSettings(AppSettingsDto appSettings)
+        public AppSettingsUpdateResDto UpdateAppSettings(AppSettingsDto appSettings)
         {
-            var appSettingsRes = new FenroDor.Dto.AppSettingsUpdateResDto();
+            var appSettingsRes = new AppSettingsUpdateResDto();
             var appSettingsJsonStr = JsonConvert.SerializeObject(appSettings);
             var appSettingsFilePath = Helper.SETTINGS_FOLDER_PATH + Path.DirectorySeparatorChar + MONITOR_APPS_SETTINGS_FILE_NAME;
             try
